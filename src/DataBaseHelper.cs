@@ -115,11 +115,9 @@ namespace DramaSnip.Repository
 
                             using (SQLiteConnection? conn = GetAvaliableConnection(userid))
                             {
-                                // The ALTER script can hold several statements; the count added is
-                                // what QueryFirstOrDefault returns, which for DDL is typically 0,
-                                // so the logged totals may stay 0.
+                                // The ALTER script can hold several statements, one per column added.
                                 var result = conn.QueryFirstOrDefault<int>(sql);
-                                addc += result;
+                                addc += notExistColumn.Count;
                             }
                         }
 
@@ -133,7 +131,7 @@ namespace DramaSnip.Repository
                         using (SQLiteConnection? conn = GetAvaliableConnection(userid))
                         {
                             var result = conn.QueryFirstOrDefault<int>(sql);
-                            updatec += result;
+                            updatec++;
                         }
                     }
                 }
@@ -148,8 +146,7 @@ namespace DramaSnip.Repository
             }
             catch (Exception ex)
             {
-                // The logged connection string is built for user 0, not for userid.
-                LogHelper.log.Error("初始化表错误：ConnStr:" + GetUserDBConnectStr(0) + " UserId:" + userid + ",,error:" + ex.Message, ex);
+                LogHelper.log.Error("初始化表错误：ConnStr:" + GetUserDBConnectStr(userid) + " UserId:" + userid + ",,error:" + ex.Message, ex);
             }
 
         }

@@ -41,10 +41,10 @@ namespace DramaSnip.Repository
                 data.FCreateTime = now;
             }
             StringBuilder sb = new StringBuilder();
-            // Columns not listed here, such as FUploadFileKey, FDrawingSettings and the BGM
-            // fields, are left for the later update methods to fill.
-            sb.Append($"INSERT INTO TCreationDataInfo (Fid, FWorkName, FWidth, FHeight, FSrtFilePath, FAIModelType, FCommentaryMode, FMissionState, FStateContent,FExtendRemark, FCreateTime) ")
-                .Append(" VALUES (@Fid, @FWorkName, @FWidth, @FHeight, @FSrtFilePath ,@FAIModelType ,@FCommentaryMode ,@FMissionState ,@FStateContent,@FExtendRemark,@FCreateTime)");
+            // Columns not listed here, such as FUploadFileKey and the BGM fields, are left for the
+            // later update methods to fill.
+            sb.Append($"INSERT INTO TCreationDataInfo (Fid, FWorkName, FWidth, FHeight, FSrtFilePath, FAIModelType, FCommentaryMode, FMissionState, FStateContent,FExtendRemark, FDrawingSettings, FCreateTime) ")
+                .Append(" VALUES (@Fid, @FWorkName, @FWidth, @FHeight, @FSrtFilePath ,@FAIModelType ,@FCommentaryMode ,@FMissionState ,@FStateContent,@FExtendRemark,@FDrawingSettings,@FCreateTime)");
 
             using (SQLiteConnection conn = DataBaseHelper.GetAvaliableConnection(GlobalDefine.UserId))
             {
@@ -283,7 +283,7 @@ namespace DramaSnip.Repository
         public string GeLastDrawSetting()
         {
             string result = "";
-            string strSql = "SELECT FDrawingSettings FROM TCreationDataInfo WHERE FDrawingSettings IS NOT NULL AND LENGTH(FDrawingSettings) > 1  ";
+            string strSql = "SELECT FDrawingSettings FROM TCreationDataInfo WHERE FDrawingSettings IS NOT NULL AND LENGTH(FDrawingSettings) > 1 ORDER BY FCreateTime DESC ";
             using (SQLiteConnection conn = DataBaseHelper.GetAvaliableConnection(GlobalDefine.UserId))
             {
 

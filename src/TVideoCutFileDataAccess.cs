@@ -29,9 +29,8 @@ namespace DramaSnip.Repository
                 var item = list[i];
                 if (item.Fid == 0) item.Fid = snow.NextId();
                 if (item.FCreateTime == DateTime.MinValue) item.FCreateTime = dx;
-                // FMissionId is always overwritten, so the default 0 clears every item's own
-                // mission id.
-                item.FMissionId = missionId;
+                // A missionId left at its default 0 keeps each item's own mission id.
+                if (missionId != 0) item.FMissionId = missionId;
             }
             
             using (var conn = DataBaseHelper.GetAvaliableConnection(GlobalDefine.UserId))
