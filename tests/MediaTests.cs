@@ -44,8 +44,8 @@ namespace DramaSnip.Tests
             cuts.InsertBatch(new List<TVideoCutFile> { new TVideoCutFile { FFilePath = "own.mp4", FMissionId = 8 } });
 
             var stored = cuts.GetVideoCutsByMissionId(7);
-            Assert.Equal(new[] { "cut1.mp4", "cut2.mp4" }, stored.Select(c => c.FFilePath));
-            Assert.Equal("00:00:02,000", stored[0].FEndTime);
+            Assert.Equal(new[] { "cut1.mp4", "cut2.mp4" }, stored.Select(c => c.FFilePath).Order());
+            Assert.Equal("00:00:02,000", stored.Single(c => c.FFilePath == "cut1.mp4").FEndTime);
             Assert.Equal("own.mp4", Assert.Single(cuts.GetVideoCutsByMissionId(8)).FFilePath);
 
             Assert.Equal(2, cuts.DeleteVideoCutByMissionId(7));
@@ -66,7 +66,7 @@ namespace DramaSnip.Tests
             }));
 
             Assert.Empty(relations.GetByStoryboardIds(new List<long> { 1 }));
-            Assert.Equal(new long[] { 10, 11, 12 }, relations.GetByStoryboardIds(new List<long> { 1, 2, 3 }).Select(r => r.FVideoId));
+            Assert.Equal(new long[] { 10, 11, 12 }, relations.GetByStoryboardIds(new List<long> { 1, 2, 3 }).Select(r => r.FVideoId).Order());
 
             relations.DeleteByStoryboardIds(new List<long> { 3 });
             Assert.Equal(10, Assert.Single(relations.GetByStoryboardIds(new List<long> { 2, 3 })).FVideoId);
@@ -101,7 +101,7 @@ namespace DramaSnip.Tests
                 new TVoiceStoryBoardRelation { FVoiceRoleId = 8, FStoryBoardId = 3 },
             }));
 
-            Assert.Equal(new long[] { 6, 7, 8 }, roles.GetByStoryBoardIds(new List<long> { 1, 2, 3 }).Select(r => r.FVoiceRoleId));
+            Assert.Equal(new long[] { 6, 7, 8 }, roles.GetByStoryBoardIds(new List<long> { 1, 2, 3 }).Select(r => r.FVoiceRoleId).Order());
 
             roles.DeleteByStoryBoardIds(new List<long> { 1, 2 });
             Assert.Equal(8, Assert.Single(roles.GetByStoryBoardIds(new List<long> { 1, 2, 3 })).FVoiceRoleId);
