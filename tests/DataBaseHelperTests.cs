@@ -60,11 +60,9 @@ namespace DramaSnip.Tests
             using var conn = DataBaseHelper.GetAvaliableConnection(GlobalDefine.UserId);
             var tables = conn.Query<string>("SELECT name FROM sqlite_master WHERE type='table' ORDER BY name").ToList();
 
-            var keyed = ModelTypes.Where(t => t.GetProperties().Any(p =>
-                System.Attribute.IsDefined(p, typeof(System.ComponentModel.DataAnnotations.KeyAttribute))))
-                .Select(t => t.Name).OrderBy(n => n, System.StringComparer.Ordinal).ToList();
-            Assert.Equal(12, keyed.Count);
-            Assert.Equal(keyed, tables);
+            Assert.Equal(new[] { "TAISummaryInfo", "TCommentaryItem", "TCreationDataInfo", "THotCreationDataInfo", "TPluginInfo",
+                "TSrtSubtitleInfo", "TSysConfig", "TVideoCutFile", "TVideoFileCreationRelation", "TVideoFileInfo",
+                "TVoiceCoverInfo", "TVoiceStoryBoardRelation" }, tables);
             Assert.Equal(new[] { "Fid", "FMissionId", "FSourceScentenctId", "FNumber", "FOriginContent", "FPictureDesc",
                 "FAIGenerateContent", "FPictureDescTranslated", "FVideoFilePath", "FVideoFileIds", "FStartTime", "FEndTime",
                 "FIsEnabled", "FVoiceTimeLength", "FCreateTime" },
