@@ -20,8 +20,9 @@ var sentences = new List<TSrtSubtitleInfo>
     new TSrtSubtitleInfo { FNumber = 1, FSentence = "Where were you last night?", FTimeStart = "00:00:01,000", FTimeEnd = "00:00:03,000" },
     new TSrtSubtitleInfo { FNumber = 2, FSentence = "At the station, waiting for you.", FTimeStart = "00:00:03,500", FTimeEnd = "00:00:06,000" },
 };
-new TSrtSubtitleInfoDataAccess().AddBatchNewScentence(sentences, missionId);
-foreach (var s in new TSrtSubtitleInfoDataAccess().GetByMissionId(missionId))
+var subtitles = new TSrtSubtitleInfoDataAccess();
+subtitles.AddBatchNewScentence(sentences, missionId);
+foreach (var s in subtitles.GetByMissionId(missionId))
     Console.WriteLine($"Sentence {s.FNumber} [{s.FTimeStart} --> {s.FTimeEnd}]: {s.FSentence}");
 
 var stories = new TCommentaryItemDataAccess();
