@@ -16,7 +16,7 @@ namespace DramaSnip.Repository
     {
         public void AddOrUpdate(TVideoFileCreationRelation relation)
         {
-            // Only a zero FId is replaced, so the caller's object carries the new id afterwards.
+            // Only a zero FId is replaced; on update the caller's object carries the stored id.
             if (relation.FId == 0)
             {
                 SnowflakeId snow = new SnowflakeId(2, 8);
@@ -33,8 +33,9 @@ namespace DramaSnip.Repository
                 var countResult = conn.ExecuteScalar<int>(hql, new { FVideoId = relation.FVideoId });
                 if (countResult > 0)
                 {
-                    // The update keeps the existing row's FId and replaces its creation and time;
-                    // the FId set above is then not stored.
+                    // The update keeps the existing row's FId, which the caller's object is given,
+                    // and replaces its creation and time.
+                    relation.FId = conn.ExecuteScalar<long>("SELECT FId FROM TVideoFileCreationRelation WHERE FVideoId=@FVideoId ", relation);
                     hql =
                         "UPDATE TVideoFileCreationRelation SET FCreationId=@FCreationId ,FCreateTime=@FCreateTime  WHERE FVideoId=@FVideoId ";
                 }

@@ -37,8 +37,7 @@ VALUES(@Fid,@FCreationid, @FSotrNumber, @FOriginFilePath, @FVideoTimeLength, @FS
             {
                 //首先获取当前数据库中视频挂载的最大值，然后+1赋值
                 var sql = $"SELECT FSotrNumber FROM TVideoFileInfo WHERE FCreationid=@cid order by FSotrNumber DESC";
-                // Errors are only written to the console; the method still returns the id and
-                // number as if the insert had succeeded.
+                // Errors are written to the console and thrown on to the caller.
                 try
                 {
                     var order = conn.QueryFirstOrDefault<int>(sql, new { cid = videoFileInfo.FCreationid });
@@ -50,6 +49,7 @@ VALUES(@Fid,@FCreationid, @FSotrNumber, @FOriginFilePath, @FVideoTimeLength, @FS
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    throw;
                 }
             }
             return (videoFileInfo.Fid, videoFileInfo.FSotrNumber);

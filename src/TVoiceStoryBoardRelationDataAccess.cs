@@ -19,7 +19,7 @@ namespace DramaSnip.Repository
         public void AddOrUpdate(TVoiceStoryBoardRelation relation)
         {
             // The generated FId is only stored on the insert path; the update path leaves the
-            // existing row's FId as it was.
+            // existing row's FId as it was and gives it to the caller's object.
             if (relation.FId == 0)
             {
                 var idwork = new SnowflakeId(2, 8);
@@ -37,6 +37,7 @@ namespace DramaSnip.Repository
                 var count = conn.ExecuteScalar<int>(sql, new { FStoryBoardId = relation.FStoryBoardId });
                 if (count > 0)
                 {
+                    relation.FId = conn.ExecuteScalar<long>("SELECT FId FROM TVoiceStoryBoardRelation WHERE FStoryBoardId=@FStoryBoardId ", relation);
                     // FCreateTime is refreshed on update, so ordering by it reflects the last
                     // assignment rather than first creation.
                     sql = @"UPDATE TVoiceStoryBoardRelation SET FVoiceRoleId=@FVoiceRoleId ,FCreateTime=@FCreateTime  WHERE FStoryBoardId=@FStoryBoardId ";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Linq;
 using DramaSnip.Model;
 using DramaSnip.Repository;
@@ -18,6 +19,7 @@ namespace DramaSnip.Tests
             var elsewhere = videos.AddNewVideoFileInfo(new TVideoFileInfo { FCreationid = 2, FOriginFilePath = "c.mp4" });
 
             Assert.Equal(new[] { 1, 2, 1 }, new[] { first.FSotrNumber, second.FSotrNumber, elsewhere.FSotrNumber });
+            Assert.Throws<SQLiteException>(() => videos.AddNewVideoFileInfo(new TVideoFileInfo { Fid = second.Fid, FCreationid = 1 }));
             Assert.Equal(new[] { first.Fid, second.Fid }, videos.GetByMissionId(1).Select(v => v.Fid));
             Assert.Equal(new[] { elsewhere.Fid, second.Fid, first.Fid }, videos.GetAllVideoFiles().Select(v => v.Fid));
 
